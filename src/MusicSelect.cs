@@ -125,6 +125,7 @@ namespace Zalriro {
 							// The local stamina is updated from the response before the scene
 							// changes, so the game starts with the refilled value.
 							gv.Instance.recoverStamina(response);
+							gv.Instance.CurrentMusicId = SelectedMusic.Id;
 							NowLoading.Instance.hide();
 							SceneCoordinator.Instance.toGame();
 						}, e => {
