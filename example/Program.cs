@@ -13,15 +13,13 @@ using Zalriro;
 public static class Program {
 	public static void Main(string[] args) {
 		WebAPI.ServerUrl = "http://127.0.0.1:8765/";
-		GameServer.start(WebAPI.ServerUrl);
+		if (args.Length < 2) { GameServer.start(WebAPI.ServerUrl); }
 		buildScene(args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "example/user.json"));
 		Console.WriteLine(show());
 		for (string line; (line = Console.ReadLine()) != null;) {
 			Console.WriteLine(run(line));
 		}
 	}
-
-	const string Credit = "クレジット\nおんがく: ねこの合唱団\nえ: みけ";
 
 	/// Loads a new scene with the singletons and the three screens (inactive until opened), and the player's data in gv.
 	public static void buildScene(string userFile) {
@@ -49,7 +47,7 @@ public static class Program {
 
 	static object serialized(FieldInfo field, GameObject parent) {
 		if (field.FieldType == typeof(Sprite)) { return new Sprite { name = field.Name }; }
-		if (field.FieldType == typeof(string)) { return Credit; }
+		if (field.FieldType == typeof(string)) { return "クレジット\nおんがく: ねこの合唱団\nえ: みけ"; }
 		var child = new GameObject(field.Name, parent);
 		if (field.FieldType == typeof(GameObject[])) {
 			return Enum.GetNames(typeof(gv.BaitType)).Select(name => new GameObject(name, child)).ToArray();
